@@ -289,7 +289,7 @@ namespace Galrivia.EasyTables {
             // Only files directly in the data folder count; a file in a subfolder of it does not.
             // The folder comparison ignores case.
             string sFolder = Path.GetDirectoryName(theFileName);
-            return !string.IsNullOrEmpty(sFolder) && getDataFolderName().Equals(sFolder, StringComparison.InvariantCultureIgnoreCase);
+            return !string.IsNullOrEmpty(sFolder) && Path.GetFullPath(getDataFolderName()).Equals(sFolder, StringComparison.InvariantCultureIgnoreCase);
         }
 
         /// <summary>
