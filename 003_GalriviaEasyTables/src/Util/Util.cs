@@ -82,10 +82,10 @@ namespace Galrivia.EasyTables.Util
                         foreach (string s in sNames)
                         {
                             // The match ignores case, so a value whose stored name differs only in
-                            // case is still deleted by the name given.
+                            // case is still deleted, by its stored name.
                             if (s.Equals(theName, StringComparison.InvariantCultureIgnoreCase))
                             {
-                                k.DeleteValue(theName);
+                                k.DeleteValue(s);
                                 k.Flush();
                                 break;
                             }
@@ -1327,11 +1327,11 @@ namespace Galrivia.EasyTables.Util
                     pl = p + theSplitter.Length;
                     p = theString.IndexOf(theSplitter, pl);
                     // A separator found right at pl (two separators back to back) or none found
-                    // ends the split; the tail after pl is added only if it is non-empty. Example:
-                    // "a,b,c" on "," gives a, b, c; "a,,b" gives only a.
+                    // ends the split; when none is found, the tail after pl is added if it is
+                    // non-empty. Example: "a,b,c" on "," gives a, b, c; "a,,b" gives only a.
                     if (p <= pl)
                     {
-                        if (theString.Length > pl)
+                        if (p < 0 && theString.Length > pl)
                         {
                             l.Add(theString.Substring(pl, theString.Length - pl));
                         }
