@@ -41,7 +41,7 @@ namespace Galrivia.EasyTables.Tests
         /// Runs theAction while a timer closes the first modal window that opens and returns the
         /// text fields of that window joined.
         /// </summary>
-        public static string closeModal(Action theAction)
+        internal static string closeModal(Action theAction)
         {
             string text = null;
             Timer t = new Timer();
@@ -95,7 +95,7 @@ namespace Galrivia.EasyTables.Tests
             control<CheckBox>(d, "checkBoxSearchUp").Checked = true;
             find.PerformClick();
             Assert.Equal("hobbit|2|9|True|False|True", found[1]);
-            Assert.True(closeModal(delegate { FormFind.nextFind(0); }).Contains("ending point"));
+            Assert.Contains("ending point", closeModal(delegate { FormFind.nextFind(0); }));
 
             FormFind.stopFind();
             WindowTests.pump();

@@ -35,7 +35,7 @@ namespace Galrivia.EasyTables.Tests
     // Jobs 9-11, under Xvfb. The registry lives under the temporary $HOME of the README's command.
     public class WindowTests
     {
-        public static void pump()
+        internal static void pump()
         {
             for (int i = 0; i < 5; i++) Application.DoEvents();
         }
@@ -127,7 +127,7 @@ namespace Galrivia.EasyTables.Tests
             Dictionary<string, string> t = new Dictionary<string, string>();
             Util.Util.setTuningToDictionary(t, "n", "x");
             Util.Util.setTuningToDictionary(t, "", "ignored");
-            Assert.Equal(1, t.Count);
+            Assert.Single(t);
             Assert.Equal(7, Util.Util.getTuningFromDictionary(t, "n", 7));
             Assert.True(Util.Util.getTuningFromDictionary(t, "missing", true));
             Assert.Throws<FormatException>(() => Util.Util.getTuningFromDictionary(t, "n", false));
