@@ -9,8 +9,6 @@ namespace Galrivia.EasyTables {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
         internal ResourceDefault() {
         }
         
@@ -28,24 +26,11 @@ namespace Galrivia.EasyTables {
         }
         
         /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
-        /// <summary>
         ///   The bytes of config.xml.
         /// </summary>
         internal static byte[] _config {
             get {
-                return ((byte[])(ResourceManager.GetObject("_config", resourceCulture)));
+                return ((byte[])(ResourceManager.GetObject("_config")));
             }
         }
         
@@ -54,7 +39,7 @@ namespace Galrivia.EasyTables {
         /// </summary>
         internal static byte[] _default {
             get {
-                return ((byte[])(ResourceManager.GetObject("_default", resourceCulture)));
+                return ((byte[])(ResourceManager.GetObject("_default")));
             }
         }
     }

@@ -82,13 +82,13 @@ namespace Galrivia.EasyTables.Example
             }
             Regex regex = new Regex(pattern, theMatchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
 
-            int columns = gridMain.ColumnCount;
-            int cells = (gridMain.AllowUserToAddRows ? gridMain.RowCount - 1 : gridMain.RowCount) * columns;
+            int columnCount = gridMain.ColumnCount;
+            int cells = (gridMain.AllowUserToAddRows ? gridMain.RowCount - 1 : gridMain.RowCount) * columnCount;
             int step = theSearchUp ? -1 : 1;
             int i = thePosition > 0 ? thePosition - 1 : (theSearchUp ? cells - 1 : 0);
             for (; i >= 0 && i < cells; i += step)
             {
-                DataGridViewCell cell = gridMain.Rows[i / columns].Cells[i % columns];
+                DataGridViewCell cell = gridMain.Rows[i / columnCount].Cells[i % columnCount];
                 if ((theColumnIndex < 0 || theColumnIndex == cell.ColumnIndex) && cell.Visible &&
                     regex.IsMatch(Convert.ToString(cell.FormattedValue)))
                 {
