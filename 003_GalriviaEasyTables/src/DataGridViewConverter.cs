@@ -36,6 +36,7 @@ namespace Galrivia.EasyTables
 			}
 
 			GridConverter Converter = null;
+			bool started = false;
 
 			if (theGridConverterType == GridConverterType.ctHTML)
 			{
@@ -70,6 +71,7 @@ namespace Galrivia.EasyTables
 					}
 
 					Converter.Start(fileName, showedColumns);
+					started = true;
 					Converter.headerStart();
 
 					// Добавление заголовка			
@@ -157,9 +159,10 @@ namespace Galrivia.EasyTables
 				}
 				finally
 				{
-					// Closes the file even when the export fails partway. The partial output is
-					// kept.
-					Converter.Stop();
+					// Closes the file even when the export fails partway, once Start has opened it,
+					// so an error in opening reaches the caller. The partial output is kept.
+					if (started)
+						Converter.Stop();
 				}
 			}
 		}

@@ -48,10 +48,12 @@ namespace Galrivia.EasyTables
 							result.Append("    ");
 							break;
 
+						// A space after a space becomes a non-breaking one, so runs of spaces
+						// do not collapse when the page is shown.
 						case 32: // space
 							if (result.Length > 0 && result[result.Length - 1] == ' ')
 							{
-								result.Append(' ');
+								result.Append("&nbsp;");
 							}
 							else
 							{
@@ -95,7 +97,7 @@ namespace Galrivia.EasyTables
 			#region << html >>
 			ret.WriteBeginTag("html");
 			ret.WriteAttribute("xmlns", "http://www.w3.org/1999/xhtml");
-			ret.Write(" />");
+			ret.Write(">");
 			#endregion // html
 
 			#region << head >>
@@ -141,16 +143,16 @@ namespace Galrivia.EasyTables
 					{
 						align = "right";
 					}
-					// The size uses the current culture, so some locales write a decimal comma,
-					// such as "8,25".
-					String fontSize = curStyle.Font.SizeInPoints.ToString();
+					// The size is written with a decimal point, such as "8.25", whatever the
+					// current culture, as CSS needs.
+					String fontSize = curStyle.Font.SizeInPoints.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					String fontStyle = "normal";
 					if (curStyle.Font.Italic)
 					{
 						fontStyle = "italic";
 					}
 
-					String fontWeight = "medium";
+					String fontWeight = "normal";
 					if (curStyle.Font.Bold)
 					{
 						fontWeight = "bold";

@@ -12,13 +12,14 @@ namespace Galrivia.EasyTables
 
 		#region ++ STATIC METHODS ++
 		/// <summary>
-		/// Replaces CR and LF with spaces so that each grid row stays on one text line. Tabs are
-		/// left as they are.
+		/// Replaces CR and LF with spaces so that each grid row stays on one text line, and tabs,
+		/// the delimiter, so that each value stays in its column.
 		/// </summary>
 		public static string getTextString(string theValue)
 		{
 			string tmp = theValue.Replace(Convert.ToChar(13), ' ');
 			tmp = tmp.Replace(Convert.ToChar(10), ' ');
+			tmp = tmp.Replace(Convert.ToChar(9), ' ');
 			return tmp;
 		}	
 		#endregion // STATIC METHODS

@@ -62,12 +62,12 @@ namespace Galrivia.EasyTables.Tests
         }
 
         /// <summary>
-        /// Runs the export while a timer answers the save dialog: the file name, then Save, or
-        /// Cancel when theFileName is null.
+        /// Runs the export while a timer answers the save dialog: a new file name in the temp
+        /// folder that starts with theFileName, then Save, or Cancel when theFileName is null.
         /// </summary>
         string export(GridConverterType theType, ArrayList theHeaders, string theFileName)
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".out");
+            string file = Path.Combine(Path.GetTempPath(), theFileName + Guid.NewGuid().ToString("N") + ".out");
             Timer t = new Timer();
             t.Interval = 100;
             t.Tick += delegate
@@ -124,6 +124,8 @@ namespace Galrivia.EasyTables.Tests
 
             Assert.Null(export(GridConverterType.ctText, null, null));
             Assert.Equal(2, progress.Count);
+            // A file that cannot be opened: the caller gets the real error.
+            Assert.Throws<DirectoryNotFoundException>(() => export(GridConverterType.ctText, null, "missing" + Path.DirectorySeparatorChar));
         }
 
         [Fact]
@@ -155,7 +157,7 @@ namespace Galrivia.EasyTables.Tests
             grid.Rows[2].Cells[0].Selected = true;
             grid.Rows[2].Cells[1].Selected = true;
             Util.Util.copyToClipboard(grid);
-            Assert.Equal("12.50\t2020-01-02\t" + Environment.NewLine + "Third", Clipboard.GetText());
+            Assert.Equal("12.50\t2020-01-02\t" + Environment.NewLine + "Third\t", Clipboard.GetText());
         }
 
         DragEventArgs drag(object theData, int theRow, int theColumn, DragDropEffects theEffect)
@@ -275,6 +277,15 @@ namespace Galrivia.EasyTables.Tests
             table.Rows[1].CancelEdit();
             Assert.False(Util.Util.isRowsChanged(table.Rows));
             table.Rows.Add("d", "Delta", 4.0);
+            Assert.True(Util.Util.isRowsChanged(table.Rows));
+            // An edit ended with EndEdit, and a deletion, are changes until accepted.
+            table.AcceptChanges();
+            table.Rows[1].BeginEdit();
+            table.Rows[1]["NAME"] = "Bet";
+            table.Rows[1].EndEdit();
+            Assert.True(Util.Util.isRowsChanged(table.Rows));
+            table.AcceptChanges();
+            table.Rows[0].Delete();
             Assert.True(Util.Util.isRowsChanged(table.Rows));
             Assert.Null(Util.Util.getSelectedRows(new DataGridView()));
         }

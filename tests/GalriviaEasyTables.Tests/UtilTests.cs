@@ -82,9 +82,9 @@ namespace Galrivia.EasyTables.Tests
 
             Assert.Equal(new string[] { "a", "b", "c" }, Util.Util.stringSplit("a::b::c", "::").ToArray());
             Assert.Equal(new string[] { "a", "b" }, Util.Util.stringSplit("a,b,", ",").ToArray());
-            Assert.Equal(new string[] { "a" }, Util.Util.stringSplit("a,,b", ",").ToArray());
+            Assert.Equal(new string[] { "a", "", "b" }, Util.Util.stringSplit("a,,b", ",").ToArray());
             Assert.Equal(new string[] { "abc" }, Util.Util.stringSplit("abc", ",").ToArray());
-            Assert.Empty(Util.Util.stringSplit(",a,b", ","));
+            Assert.Equal(new string[] { "", "a", "b" }, Util.Util.stringSplit(",a,b", ",").ToArray());
         }
 
         [Fact]

@@ -191,9 +191,10 @@ namespace Galrivia.EasyTables.Util
 			}
 			else
 			{
-				// create and block
-				_mutex = new Mutex(false, theName);
-				return false;
+				// create and block; another copy that created it since the check counts as found
+				bool createdNew;
+				_mutex = new Mutex(false, theName, out createdNew);
+				return !createdNew;
 			}
 		}
 

@@ -236,6 +236,10 @@ namespace Galrivia.EasyTables.Util
                                 layoutK.Close();
                             }
                         }
+                        else
+                        {
+                            layoutK.Close();
+                        }
                     }
                 }
                 finally
@@ -278,14 +282,13 @@ namespace Galrivia.EasyTables.Util
         {
             try
             {
-                // Hashtable.Add throws on a key that is already present, so calling this twice
-                // with the same table stops at Left and the catch hides it; the Dictionary version
-                // overwrites instead.
-                theHash.Add("Left", String.Format("{0}", theForm.Left));
-                theHash.Add("Top", String.Format("{0}", theForm.Top));
+                // The indexer adds a key or overwrites one already present, so a second call with
+                // the same table saves the new position and size, as the Dictionary version does.
+                theHash["Left"] = String.Format("{0}", theForm.Left);
+                theHash["Top"] = String.Format("{0}", theForm.Top);
 
-                theHash.Add("Width", String.Format("{0}", theForm.Width));
-                theHash.Add("Height", String.Format("{0}", theForm.Height));
+                theHash["Width"] = String.Format("{0}", theForm.Width);
+                theHash["Height"] = String.Format("{0}", theForm.Height);
             }
             catch { }
         }
@@ -621,9 +624,9 @@ namespace Galrivia.EasyTables.Util
         {
             if (theRow == null) return false;
 
-            // A row counts as changed when it has a proposed version (edit in progress) or has no
-            // original version (newly added and not yet accepted); deleted rows are not counted.
-            return (theRow.HasVersion(DataRowVersion.Proposed) || !theRow.HasVersion(DataRowVersion.Original));
+            // A row counts as changed when it has a proposed version (edit in progress) or is not
+            // unchanged: added, modified (edit ended) or deleted, and not yet accepted.
+            return (theRow.HasVersion(DataRowVersion.Proposed) || theRow.RowState != DataRowState.Unchanged);
         }
 
         public static bool isRowsChanged(DataRowCollection theRows)
@@ -839,9 +842,9 @@ namespace Galrivia.EasyTables.Util
 
                 if (!String.IsNullOrEmpty(t))
                 {
-                    // Trim removes the final tab, but it also removes leading tabs, so empty cells
-                    // at the start of the first row or the end of the last row are lost.
-                    Clipboard.SetText(t.Trim());
+                    // Only the final tab is removed, so empty cells at the start of the first row
+                    // or the end of the last row keep their places.
+                    Clipboard.SetText(t.Substring(0, t.Length - 1));
                 }
             }
         }
@@ -1317,21 +1320,20 @@ namespace Galrivia.EasyTables.Util
             else
             {
                 int pl = 0;
-                // Runs only while the next separator lies past the current start; a separator at
-                // position 0 stops the loop before anything is added, so "|a|b" split on "|"
-                // yields an empty list.
-                while (p > 0)
+                // Runs while a next separator is found; a separator at position 0 gives an empty
+                // first item, so "|a|b" split on "|" yields "", a, b.
+                while (p >= 0)
                 {
                     l.Add(theString.Substring(pl, p - pl));
 
                     pl = p + theSplitter.Length;
                     p = theString.IndexOf(theSplitter, pl);
-                    // A separator found right at pl (two separators back to back) or none found
-                    // ends the split; when none is found, the tail after pl is added if it is
-                    // non-empty. Example: "a,b,c" on "," gives a, b, c; "a,,b" gives only a.
-                    if (p <= pl)
+                    // Two separators back to back give an empty item; when none is found, the
+                    // tail after pl is added if it is non-empty and the split ends. Example:
+                    // "a,b,c" on "," gives a, b, c; "a,,b" gives a, "", b.
+                    if (p < 0)
                     {
-                        if (p < 0 && theString.Length > pl)
+                        if (theString.Length > pl)
                         {
                             l.Add(theString.Substring(pl, theString.Length - pl));
                         }

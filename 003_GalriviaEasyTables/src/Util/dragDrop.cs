@@ -36,7 +36,14 @@ namespace Galrivia.EasyTables.Util
 
             if (e.Data.GetDataPresent(DataFormats.Html))
             {
-                theValue = e.Data.GetData(DataFormats.Html).ToString();
+                // The HTML format wraps the dropped part in header lines and a page; the part
+                // stands between the StartFragment and EndFragment comments, and its text is kept.
+                string html = e.Data.GetData(DataFormats.Html).ToString();
+                int start = html.IndexOf("<!--StartFragment-->");
+                int end = html.IndexOf("<!--EndFragment-->");
+                if (start >= 0 && end > start)
+                    html = html.Substring(start, end - start);
+                theValue = System.Web.HttpUtility.HtmlDecode(HtmlConverter.stripHTML(html)).Trim();
                 return true;
             }
 

@@ -905,15 +905,17 @@ namespace Galrivia.EasyTables.Util.Excel
                 try
                 {
                     if (excel.Workbooks.Count() == 0)
-                        excel.Workbooks.Add();
+                        excel.Workbooks.Add().Dispose();
 
                     if (theStartRow <= 0)
                         theStartRow = 1;
                     if (theStartColumn <= 0)
                         theStartColumn = 1;
 
-                    excel.Workbooks[1].Sheets.Add();
-                    using (Sheet exceSheet = excel.Workbooks[1].ActiveSheet())
+                    // The wrappers are disposed, so no COM reference keeps the application running.
+                    using (Workbook workbook = excel.Workbooks[1])
+                    using (Sheet addedSheet = workbook.Sheets.Add())
+                    using (Sheet exceSheet = workbook.ActiveSheet())
                     {
                         int row = theStartRow;
                         int column = theStartColumn;
@@ -941,7 +943,7 @@ namespace Galrivia.EasyTables.Util.Excel
                                     // Text columns get the "@" format before any values are
                                     // written. This keeps values such as leading-zero codes as
                                     // text instead of turning them into numbers.
-                                    if (gridColumn.ValueType.Equals(typeof(System.String)))
+                                    if (gridColumn.ValueType == typeof(System.String))
                                         range.NumberFormat = "@";
                                 }
                                 using (Range range = exceSheet.Ranges[string.Format("R{0}C{1}", row, column)])
