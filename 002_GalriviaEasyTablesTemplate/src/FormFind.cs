@@ -139,19 +139,19 @@ namespace Galrivia.EasyTables.Template
 
         private void buttonFind_Click(object sender, EventArgs e)
         {
-            // Checks the untrimmed text, so whitespace-only input passes and is searched as an
-            // empty string after Trim.
-            if (string.IsNullOrEmpty(this.comboBoxFind.Text))
+            // Whitespace-only input counts as nothing to find, as the search uses the trimmed text.
+            if (string.IsNullOrWhiteSpace(this.comboBoxFind.Text))
             {
                 System.Windows.Forms.MessageBox.Show("Nothing to find!");
                 return;
             }
             string textToFind = this.comboBoxFind.Text.Trim();
-            // Adds each new search term to the history once; Contains compares case-sensitively,
-            // so "Name" and "name" are both kept.
+            // Adds each new search term to the history once, at the top, so the most recent ones
+            // are the ones saveIni keeps; Contains compares case-sensitively, so "Name" and
+            // "name" are both kept.
             if (!this.comboBoxFind.Items.Contains(textToFind))
             {
-                this.comboBoxFind.Items.Add(textToFind);
+                this.comboBoxFind.Items.Insert(0, textToFind);
             }
             // Disabled until nextFind or startFind re-enables it, so a second click cannot start
             // an overlapping search.

@@ -111,7 +111,7 @@ namespace Galrivia.EasyTables.Tests
             ComboBox.ObjectCollection history = control<ComboBox>(d, "comboBoxFind").Items;
             object[] items = new object[history.Count];
             history.CopyTo(items, 0);
-            Assert.Equal(new object[] { "tolkien", "hobbit" }, items);
+            Assert.Equal(new object[] { "hobbit", "tolkien" }, items);
 
             // Closed by the user: the next startFind opens a new dialog.
             d.Close();
