@@ -734,8 +734,10 @@ namespace Galrivia.EasyTables {
             Icon objIcon = getIconFromField(theRow, theFieldName);
 
             if (objIcon != null) {
-                // ToBitmap draws the icon into a new Bitmap.
-                return objIcon.ToBitmap();
+                // ToBitmap draws the icon into a new Bitmap, so the icon is released after it.
+                using (objIcon) {
+                    return objIcon.ToBitmap();
+                }
             } else {
                 return null;
             }
