@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Galrivia.EasyTables.Tests
 {
-    // Jobs 1-6. The README's command runs these with HOME set to a new temporary folder, so the
-    // data root ($HOME\EasyTables) is the tests' own.
+    // The README's command runs these with HOME set to a new temporary folder, so the data root
+    // ($HOME\EasyTables) is the tests' own.
     public class EasyTablesHelperTests
     {
         static string root = EasyTablesHelper.getDataRootFolderName();

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Galrivia.EasyTables.Tests
 {
-    // Job 11: the find dialog, driven through its own controls.
+    // The find dialog, driven through its own controls.
     public class FindTests
     {
         List<string> found = new List<string>();

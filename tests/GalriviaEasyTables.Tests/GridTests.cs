@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Galrivia.EasyTables.Tests
 {
-    // Jobs 12-17: a grid in a shown window, used the way a caller uses it.
+    // A grid in a shown window, used the way a caller uses it.
     public class GridTests : IDisposable
     {
         Form form = new Form();

@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Galrivia.EasyTables.Tests
 {
-    // Jobs 7 and 8.
     public class LoggerAndInstanceTests
     {
         [Fact]

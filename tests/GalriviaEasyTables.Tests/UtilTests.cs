@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Galrivia.EasyTables.Tests
 {
-    // Jobs 18-21. The registry lives under the temporary $HOME of the README's command.
+    // The registry lives under the temporary $HOME of the README's command.
     public class UtilTests
     {
         const string key = @"Software\EasyTablesTests";

@@ -32,7 +32,7 @@ namespace Galrivia.EasyTables.Tests
         protected override void checkAccessToControls() { checks++; }
     }
 
-    // Jobs 9-11, under Xvfb. The registry lives under the temporary $HOME of the README's command.
+    // Under Xvfb. The registry lives under the temporary $HOME of the README's command.
     public class WindowTests
     {
         internal static void pump()
