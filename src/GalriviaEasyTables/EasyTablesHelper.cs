@@ -364,16 +364,13 @@ namespace Galrivia.EasyTables {
         }
 
         public static void checkConfigAndDefaultDataSetBeforeStart() {
-            byte[] baData;
             checkDataAndConfigFolders();
 
             // Each setup file is written from the embedded resource only when it is missing, so an
             // existing config or default file is kept. The folders are created first because
             // FileStream does not create them.
             if (!File.Exists(getConfigDataSourceFileName())) {
-                baData = ResourceDefault._config;
-
-                using (MemoryStream mStream = new MemoryStream(baData)) {
+                using (MemoryStream mStream = new MemoryStream(ResourceDefault._config)) {
                     using (FileStream fstream = new FileStream(getConfigDataSourceFileName(), FileMode.Create)) {
                         mStream.WriteTo(fstream);
                         fstream.Flush();
@@ -383,9 +380,7 @@ namespace Galrivia.EasyTables {
             }
 
             if (!File.Exists(getDefaultDataSourceFileName())) {
-                baData = ResourceDefault._default;
-
-                using (MemoryStream mStream = new MemoryStream(baData)) {
+                using (MemoryStream mStream = new MemoryStream(ResourceDefault._default)) {
                     using (FileStream fstream = new FileStream(getDefaultDataSourceFileName(), FileMode.Create)) {
                         mStream.WriteTo(fstream);
                         fstream.Flush();

@@ -57,7 +57,7 @@ namespace Galrivia.EasyTables.Template
         /// </summary>
         public static int getIdFromDictionaryAsInteger(Dictionary<InOutParams, object> theDictionary)
         {
-            object tmp = (object)theDictionary[InOutParams.Id];
+            object tmp = theDictionary[InOutParams.Id];
             // An ArrayList holding several ids yields only its first element; an empty list falls
             // through and returns ciNewId.
             if ((tmp is ArrayList) && ((ArrayList)tmp).Count > 0)
@@ -68,7 +68,7 @@ namespace Galrivia.EasyTables.Template
             if (tmp is decimal)
                 return Decimal.ToInt32((decimal)tmp);
             else if (tmp is int)
-                return Convert.ToInt32((int)tmp);
+                return (int)tmp;
             else if (tmp is string)
                 return System.Int32.Parse((string)tmp);
             // Any other type, including null, counts as a new record.
@@ -77,7 +77,7 @@ namespace Galrivia.EasyTables.Template
 
         public static string getIdFromDictionaryAsString(Dictionary<InOutParams, object> theDictionary)
         {
-            object tmp = (object)theDictionary[InOutParams.Id];
+            object tmp = theDictionary[InOutParams.Id];
             if ((tmp is ArrayList) && ((ArrayList)tmp).Count > 0)
                 tmp = ((ArrayList)tmp)[0];
 
@@ -86,7 +86,7 @@ namespace Galrivia.EasyTables.Template
             if (tmp is decimal)
                 return Decimal.ToInt32((decimal)tmp).ToString();
             else if (tmp is int)
-                return Convert.ToInt32((int)tmp).ToString();
+                return ((int)tmp).ToString();
             else if (tmp is string)
                 return (string)tmp;
             return csNewId;
@@ -108,7 +108,7 @@ namespace Galrivia.EasyTables.Template
                 if (obj is decimal)
                     list.Add(Decimal.ToInt32((decimal)obj));
                 else if (obj is int)
-                    list.Add(Convert.ToInt32((int)obj));
+                    list.Add((int)obj);
             }
             addOrReplaceToDictionary(theDictionary, InOutParams.Ids, list);
         }
@@ -129,7 +129,7 @@ namespace Galrivia.EasyTables.Template
                     else if (obj is decimal)
                         list.Add(Decimal.ToInt32((decimal)obj).ToString());
                     else if (obj is int)
-                        list.Add(Convert.ToInt32((int)obj).ToString());
+                        list.Add(((int)obj).ToString());
                 }
             }
             addOrReplaceToDictionary(theDictionary, InOutParams.Ids, list);

@@ -762,7 +762,7 @@ namespace Galrivia.EasyTables.Util
 
 
 
-        public static void gotoIdInDataGridView(DataGridView theDataGridView, string theIdFieldName, Object theId, int theCurrnetColumnIndex)
+        public static void gotoIdInDataGridView(DataGridView theDataGridView, string theIdFieldName, Object theId, int theCurrentColumnIndex)
         {
             if (theId == null) return;
             // Nothing happens when the grid has no current cell, and only string ids are searched;
@@ -782,7 +782,7 @@ namespace Galrivia.EasyTables.Util
                     if ((theDataGridView.Rows[i].Cells[theIdFieldName].Value != null) && (theDataGridView.Rows[i].Cells[theIdFieldName].Value.ToString() == s))
                     {
                         int ci = theDataGridView.CurrentCell.ColumnIndex;
-                        if (theCurrnetColumnIndex >= 0) ci = theCurrnetColumnIndex;
+                        if (theCurrentColumnIndex >= 0) ci = theCurrentColumnIndex;
                         theDataGridView.CurrentCell = theDataGridView.Rows[i].Cells[ci];
                     }
                 }
@@ -1023,7 +1023,7 @@ namespace Galrivia.EasyTables.Util
                 else
                 if (con is DateTimePicker)
                 {
-                    ((DateTimePicker)con).Enabled = !theReadOnly;
+                    con.Enabled = !theReadOnly;
                 }
                 else
                 if (con is DataGridView)
@@ -1034,27 +1034,27 @@ namespace Galrivia.EasyTables.Util
                 // enabled
                 if (con is CheckBox)
                 {
-                    ((CheckBox)con).Enabled = !theReadOnly;
+                    con.Enabled = !theReadOnly;
                 }
                 else
                 if (con is RadioButton)
                 {
-                    ((RadioButton)con).Enabled = !theReadOnly;
+                    con.Enabled = !theReadOnly;
                 }
                 else
                 if (con is CheckedListBox)
                 {
-                    ((CheckedListBox)con).Enabled = !theReadOnly;
+                    con.Enabled = !theReadOnly;
                 }
                 else
                 if (con is ComboBox)
                 {
-                    ((ComboBox)con).Enabled = !theReadOnly;
+                    con.Enabled = !theReadOnly;
                 }
                 else
                 if (con is ListBox)
                 {
-                    ((ListBox)con).Enabled = !theReadOnly;
+                    con.Enabled = !theReadOnly;
                 }
 
                 // Recursion covers nested containers, and a control that has children is handled
@@ -1159,19 +1159,17 @@ namespace Galrivia.EasyTables.Util
             {
                 if (fsi is DirectoryInfo)
                 {
-                    DirectoryInfo fsiD = (DirectoryInfo)fsi;
                     // Subfolders are processed first so that they can be emptied and removed
                     // before their parent is checked.
-                    deleteFilesFormFolderWithCreatingDateTimeLessThenValue(fsiD.FullName, theValue, theDeleteFolders);
+                    deleteFilesFormFolderWithCreatingDateTimeLessThenValue(fsi.FullName, theValue, theDeleteFolders);
                 }
                 if (fsi is FileInfo)
                 {
-                    FileInfo fsiF = (FileInfo)fsi;
-                    if (fsiF.CreationTime < theValue)
+                    if (fsi.CreationTime < theValue)
                     {
                         try
                         {
-                            fsiF.Delete();
+                            fsi.Delete();
                         }
                         catch { }
                     }

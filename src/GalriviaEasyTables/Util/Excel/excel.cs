@@ -235,11 +235,9 @@ namespace Galrivia.EasyTables.Util.Excel
             }
             set
             {
-                int lValue = 0;
                 // The enum is uint, and casting it to int in the default unchecked context turns
                 // the large values into negative ints. The property is sent as that int.
-                lValue = (int)value;
-                setProperty("Weight", lValue);
+                setProperty("Weight", (int)value);
             }
         }
 
@@ -251,9 +249,7 @@ namespace Galrivia.EasyTables.Util.Excel
             }
             set
             {
-                int lValue = 0;
-                lValue = (int)value;
-                setProperty("LineStyle", lValue);
+                setProperty("LineStyle", (int)value);
             }
         }
 
@@ -336,9 +332,7 @@ namespace Galrivia.EasyTables.Util.Excel
 
         public object getBorder(Excel.xlBordersIndex theIndex)
         {
-            int lValue = 0;
-            lValue = (int)theIndex;
-            return getProperty("Borders", lValue);
+            return getProperty("Borders", (int)theIndex);
         }
 
         #region Properties
@@ -394,9 +388,7 @@ namespace Galrivia.EasyTables.Util.Excel
             }
             set
             {
-                int lValue = 0;
-                lValue = (int)value;
-                setProperty("HorizontalAlignment", lValue);
+                setProperty("HorizontalAlignment", (int)value);
             }
         }
 
@@ -795,9 +787,7 @@ namespace Galrivia.EasyTables.Util.Excel
             }
             set
             {
-                int lValue = 0;
-                lValue = (int)value;
-                setProperty("WindowState", lValue);
+                setProperty("WindowState", (int)value);
             }
         }
 
@@ -809,9 +799,7 @@ namespace Galrivia.EasyTables.Util.Excel
             }
             set
             {
-                int lValue = 0;
-                lValue = (int)value;
-                setProperty("ReferenceStyle", lValue);
+                setProperty("ReferenceStyle", (int)value);
             }
         }
 
@@ -915,7 +903,7 @@ namespace Galrivia.EasyTables.Util.Excel
                     // The wrappers are disposed, so no COM reference keeps the application running.
                     using (Workbook workbook = excel.Workbooks[1])
                     using (Sheet addedSheet = workbook.Sheets.Add())
-                    using (Sheet exceSheet = workbook.ActiveSheet())
+                    using (Sheet excelSheet = workbook.ActiveSheet())
                     {
                         int row = theStartRow;
                         int column = theStartColumn;
@@ -934,7 +922,7 @@ namespace Galrivia.EasyTables.Util.Excel
                             if (allow)
                             {
                                 string columnLetter = Sheet.columnFromR1C1ToA1(column);
-                                using (Range range = exceSheet.Ranges[string.Format("{0}:{0}", columnLetter)])
+                                using (Range range = excelSheet.Ranges[string.Format("{0}:{0}", columnLetter)])
                                 {
                                     // Converts the grid's pixel width to a rough spreadsheet
                                     // character width, using integer division. For example, 140 px
@@ -946,7 +934,7 @@ namespace Galrivia.EasyTables.Util.Excel
                                     if (gridColumn.ValueType == typeof(System.String))
                                         range.NumberFormat = "@";
                                 }
-                                using (Range range = exceSheet.Ranges[string.Format("R{0}C{1}", row, column)])
+                                using (Range range = excelSheet.Ranges[string.Format("R{0}C{1}", row, column)])
                                 {
                                     range.Value = gridColumn.HeaderText;
                                     range.Font.Bold = true;
@@ -979,7 +967,7 @@ namespace Galrivia.EasyTables.Util.Excel
                         }
                         for (int i = 0; i < lRows.Count; i++)
                         {
-                            DataGridViewRow row1 = (DataGridViewRow)lRows[i];
+                            DataGridViewRow row1 = lRows[i];
                             column = theStartColumn;
                             foreach (KeyValuePair<int, DataGridViewColumn> pair in columns)
                             {
@@ -1009,7 +997,7 @@ namespace Galrivia.EasyTables.Util.Excel
                                             value = cell.FormattedValue.ToString();
                                         }
                                     }
-                                    exceSheet.Values[string.Format("R{0}C{1}", row, column)] = value;
+                                    excelSheet.Values[string.Format("R{0}C{1}", row, column)] = value;
                                     column++;
                                 }
                             }
