@@ -35,20 +35,20 @@ namespace Galrivia.EasyTables
 				fileName = dlg.FileName;
 			}
 
-			GridConverter Converter = null;
+			GridConverter converter = null;
 			bool started = false;
 
 			if (theGridConverterType == GridConverterType.ctHTML)
 			{
-				Converter = new HtmlConverter();
+				converter = new HtmlConverter();
 			}
 
 			if (theGridConverterType == GridConverterType.ctText)
 			{
-				Converter = new TextConverter();
+				converter = new TextConverter();
 			}
 
-			if (Converter != null)
+			if (converter != null)
 			{
 				try
 				{
@@ -70,16 +70,16 @@ namespace Galrivia.EasyTables
 						}
 					}
 
-					Converter.Start(fileName, showedColumns);
+					converter.Start(fileName, showedColumns);
 					started = true;
-					Converter.headerStart();
+					converter.headerStart();
 
 					// Добавление заголовка			
 					foreach (KeyValuePair<int, DataGridViewColumn> keyPair in showedColumns)
 					{
-						Converter.headerAddCell(keyPair.Value, keyPair.Value.HeaderText);
+						converter.headerAddCell(keyPair.Value, keyPair.Value.HeaderText);
 					}
-					Converter.headerStop();
+					converter.headerStop();
 
 					#region << add data >>				
 					// select what rows will be converted
@@ -109,7 +109,7 @@ namespace Galrivia.EasyTables
 					// data
 					for (int i = 0, I = lRows.Count; i < I; ++i)
 					{
-						Converter.dataStartRow();
+						converter.dataStartRow();
 						DataGridViewRow row = lRows[i];
 						foreach (KeyValuePair<int, DataGridViewColumn> keyPair in showedColumns)
 						{
@@ -141,7 +141,7 @@ namespace Galrivia.EasyTables
 									}
 								}
 								// add value
-								Converter.dataAddCell(col, data);
+								converter.dataAddCell(col, data);
 							}
 						}
 
@@ -153,7 +153,7 @@ namespace Galrivia.EasyTables
 							theProcessingEvent(row.Index, null);
 						}
 
-						Converter.dataStopRow();
+						converter.dataStopRow();
 					}
 					#endregion // add data
 				}
@@ -162,7 +162,7 @@ namespace Galrivia.EasyTables
 					// Closes the file even when the export fails partway, once Start has opened it,
 					// so an error in opening reaches the caller. The partial output is kept.
 					if (started)
-						Converter.Stop();
+						converter.Stop();
 				}
 			}
 		}

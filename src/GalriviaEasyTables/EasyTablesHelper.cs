@@ -221,36 +221,36 @@ namespace Galrivia.EasyTables {
         }
 
         public static void checkDataAndConfigFolders() {
-            string fullFilename = getDataRootFolderName();
+            string folderName = getDataRootFolderName();
             // The root is created before its subfolders. Each folder is created only when missing,
             // so calling this on every start leaves existing content alone.
-            if (!Directory.Exists(fullFilename)) {
-                Directory.CreateDirectory(fullFilename);
+            if (!Directory.Exists(folderName)) {
+                Directory.CreateDirectory(folderName);
             }
 
-            fullFilename = getDataRootFolderName() + @"\" + csDataFolderName;
-            if (!Directory.Exists(fullFilename)) {
-                Directory.CreateDirectory(fullFilename);
+            folderName = getDataRootFolderName() + @"\" + csDataFolderName;
+            if (!Directory.Exists(folderName)) {
+                Directory.CreateDirectory(folderName);
             }
 
-            fullFilename = getDataRootFolderName() + @"\" + csConfigFolderName;
-            if (!Directory.Exists(fullFilename)) {
-                Directory.CreateDirectory(fullFilename);
+            folderName = getDataRootFolderName() + @"\" + csConfigFolderName;
+            if (!Directory.Exists(folderName)) {
+                Directory.CreateDirectory(folderName);
             }
 
-            fullFilename = getDataRootFolderName() + @"\" + csBackupDeletedFolderName;
-            if (!Directory.Exists(fullFilename)) {
-                Directory.CreateDirectory(fullFilename);
+            folderName = getDataRootFolderName() + @"\" + csBackupDeletedFolderName;
+            if (!Directory.Exists(folderName)) {
+                Directory.CreateDirectory(folderName);
             }
 
-            fullFilename = getDataRootFolderName() + @"\" + csBackupFolderName;
-            if (!Directory.Exists(fullFilename)) {
-                Directory.CreateDirectory(fullFilename);
+            folderName = getDataRootFolderName() + @"\" + csBackupFolderName;
+            if (!Directory.Exists(folderName)) {
+                Directory.CreateDirectory(folderName);
             }
 
-            fullFilename = getDataRootFolderName() + @"\" + csFilesFolderName;
-            if (!Directory.Exists(fullFilename)) {
-                Directory.CreateDirectory(fullFilename);
+            folderName = getDataRootFolderName() + @"\" + csFilesFolderName;
+            if (!Directory.Exists(folderName)) {
+                Directory.CreateDirectory(folderName);
             }
         }
 
@@ -677,37 +677,37 @@ namespace Galrivia.EasyTables {
         /// </summary>
         public static void checkDataSetMainColumns(DataSet theDataSetMain) {
             DataTable tableColumn = theDataSetMain.Tables["T_COLUMN"];
-            bool ok = false;
+            bool columnAdded = false;
             if (!tableColumn.Columns.Contains("IS_COMBOBOX")) {
                 tableColumn.Columns.Add("IS_COMBOBOX", typeof(bool));
-                ok = true;
+                columnAdded = true;
             }
 
             if (!tableColumn.Columns.Contains("EXPRESSION")) {
                 tableColumn.Columns.Add("EXPRESSION", typeof(string));
-                ok = true;
+                columnAdded = true;
             }
-            if (ok) tableColumn.AcceptChanges();
+            if (columnAdded) tableColumn.AcceptChanges();
 
             DataTable tableConfigFile = theDataSetMain.Tables["T_DATASOURCE"];
-            bool okConfigFile = false;
+            bool configFileColumnAdded = false;
             if (!tableConfigFile.Columns.Contains("PASSWORD")) {
                 tableConfigFile.Columns.Add("PASSWORD", typeof(string));
-                okConfigFile = true;
+                configFileColumnAdded = true;
             }
             if (!tableConfigFile.Columns.Contains("IS_ENCRYPT")) {
                 tableConfigFile.Columns.Add("IS_ENCRYPT", typeof(bool));
-                okConfigFile = true;
+                configFileColumnAdded = true;
             }
             if (!tableConfigFile.Columns.Contains("ADD_INS_ASSEMBLY_FILE_NAME")) {
                 tableConfigFile.Columns.Add("ADD_INS_ASSEMBLY_FILE_NAME", typeof(string));
-                okConfigFile = true;
+                configFileColumnAdded = true;
             }
             if (!tableConfigFile.Columns.Contains("ADD_INS_CLASS_NAME")) {
                 tableConfigFile.Columns.Add("ADD_INS_CLASS_NAME", typeof(string));
-                okConfigFile = true;
+                configFileColumnAdded = true;
             }
-            if (okConfigFile) tableConfigFile.AcceptChanges();
+            if (configFileColumnAdded) tableConfigFile.AcceptChanges();
         }
 
         public static Icon getIconFromField(DataRow theRow, string theFieldName) {

@@ -77,8 +77,8 @@ namespace Galrivia.EasyTables
 		/// </summary>
 		public static string stripHTML(string theHTML)
 		{
-			Regex _MyRegex = new Regex(@"<[^>]+>", RegexOptions.IgnoreCase);
-			return _MyRegex.Replace(theHTML, "");
+			Regex regex = new Regex(@"<[^>]+>", RegexOptions.IgnoreCase);
+			return regex.Replace(theHTML, "");
 		}
 		#endregion // STATIC METHODS
 
@@ -90,24 +90,24 @@ namespace Galrivia.EasyTables
 		{
 			// The writer stays open until Stop closes it, so every call made between Start and
 			// Stop writes to this file.
-			ret = new HtmlTextWriter(new StreamWriter(theFileName));
+			_writer = new HtmlTextWriter(new StreamWriter(theFileName));
 
-			ret.Indent = 1;
+			_writer.Indent = 1;
 
 			#region << html >>
-			ret.WriteBeginTag("html");
-			ret.WriteAttribute("xmlns", "http://www.w3.org/1999/xhtml");
-			ret.Write(">");
+			_writer.WriteBeginTag("html");
+			_writer.WriteAttribute("xmlns", "http://www.w3.org/1999/xhtml");
+			_writer.Write(">");
 			#endregion // html
 
 			#region << head >>
-			ret.WriteFullBeginTag("head");
+			_writer.WriteFullBeginTag("head");
 
-			ret.WriteBeginTag("meta");
-			ret.WriteAttribute("http-equiv", "Content-Type");
-			ret.WriteAttribute("content", "text/html; charset=utf-8");
-			ret.Write(">");
-			ret.WriteEndTag("meta");
+			_writer.WriteBeginTag("meta");
+			_writer.WriteAttribute("http-equiv", "Content-Type");
+			_writer.WriteAttribute("content", "text/html; charset=utf-8");
+			_writer.Write(">");
+			_writer.WriteEndTag("meta");
 
 			#region << an cs style >>
 			// Class names are rebuilt on each Start so that styles from an earlier export are not
@@ -115,14 +115,14 @@ namespace Galrivia.EasyTables
 			_css.Clear();
 
 			#region << style >>
-			ret.WriteBeginTag("style");
-			ret.WriteAttribute("type", "text/css");
-			ret.Write(">");
+			_writer.WriteBeginTag("style");
+			_writer.WriteAttribute("type", "text/css");
+			_writer.Write(">");
 
-			ret.Write("TD,TABLE {border-color: gray; border-style: solid; } ");
-			ret.Write("TABLE {border-width: 0 0 1px 1px; border-spacing: 0; border-collapse: collapse; } ");
-			ret.Write("TD {margin: 0; border-width: 1px 1px 0 0; padding: 4px; } ");
-			ret.Write("TD.cssHeader {color: #000000; background: #F0F0F0; text-align: center; font-size: 10pt; font-style: normal; font-weight: bold; font-family: Tahoma,Arial; } ");
+			_writer.Write("TD,TABLE {border-color: gray; border-style: solid; } ");
+			_writer.Write("TABLE {border-width: 0 0 1px 1px; border-spacing: 0; border-collapse: collapse; } ");
+			_writer.Write("TD {margin: 0; border-width: 1px 1px 0 0; padding: 4px; } ");
+			_writer.Write("TD.cssHeader {color: #000000; background: #F0F0F0; text-align: center; font-size: 10pt; font-style: normal; font-weight: bold; font-family: Tahoma,Arial; } ");
 
 			// Emits one CSS class per exported column, named "ccs" plus the display index, such as
 			// "ccs3". The colours are written as six hex digits, so red 255,0,0 gives "#FF0000".
@@ -161,7 +161,7 @@ namespace Galrivia.EasyTables
 					String fontFamily = curStyle.Font.Name;
 
 					string curCss = "ccs" + keyPair.Key;
-					ret.Write(
+					_writer.Write(
 						String.Format("TD.{0} {{" +
 							"color: #{1}{2}{3}; " +
 							"background: #{4}{5}{6}; " +
@@ -192,73 +192,73 @@ namespace Galrivia.EasyTables
 				}
 			}
 
-			ret.WriteEndTag("style");
+			_writer.WriteEndTag("style");
 			#endregion // style
 
 			#endregion // an cs style
 					
-			ret.WriteEndTag("head");
+			_writer.WriteEndTag("head");
 			#endregion // head
 
-			ret.WriteFullBeginTag("body");
-			ret.WriteBeginTag("table");
-			ret.Write(">");
+			_writer.WriteFullBeginTag("body");
+			_writer.WriteBeginTag("table");
+			_writer.Write(">");
 		}
 
 		public void Stop()
 		{
-			ret.WriteEndTag("table");
-			ret.WriteEndTag("body");
-			ret.WriteEndTag("html");
-			ret.Flush();
-			ret.Close();
+			_writer.WriteEndTag("table");
+			_writer.WriteEndTag("body");
+			_writer.WriteEndTag("html");
+			_writer.Flush();
+			_writer.Close();
 		}
 
 		public void headerStart()
 		{
-			ret.WriteFullBeginTag("tr");
+			_writer.WriteFullBeginTag("tr");
 		}
 
 		public void headerStop()
 		{
-			ret.WriteEndTag("tr");
+			_writer.WriteEndTag("tr");
 		}
 
 		public void headerAddCell(DataGridViewColumn theColumn, string theValue)
 		{
-			ret.WriteBeginTag("td");
-			ret.WriteAttribute("class", "cssHeader");
-			ret.Write(">");
-			ret.Write(getHTMLString(theValue));
-			ret.WriteEndTag("td");
+			_writer.WriteBeginTag("td");
+			_writer.WriteAttribute("class", "cssHeader");
+			_writer.Write(">");
+			_writer.Write(getHTMLString(theValue));
+			_writer.WriteEndTag("td");
 		}
 
 		public void dataStartRow()
 		{
-			ret.WriteFullBeginTag("tr");
+			_writer.WriteFullBeginTag("tr");
 		}
 
 		public void dataAddCell(DataGridViewColumn theColumn, string theValue)
 		{
-			ret.WriteBeginTag("td");
+			_writer.WriteBeginTag("td");
 			// A column that was not passed to Start has no entry, so its cell is written without a
 			// class.
 			if (_css.ContainsKey(theColumn))
 			{
-				ret.WriteAttribute("class", _css[theColumn]);
+				_writer.WriteAttribute("class", _css[theColumn]);
 			}
-			ret.Write(">");
-			ret.Write(getHTMLString(theValue));
-			ret.WriteEndTag("td");
+			_writer.Write(">");
+			_writer.Write(getHTMLString(theValue));
+			_writer.WriteEndTag("td");
 		}
 
 		public void dataStopRow()
 		{
-			ret.WriteEndTag("tr");
+			_writer.WriteEndTag("tr");
 		}
 
 		#region << private >>
-		HtmlTextWriter ret;
+		HtmlTextWriter _writer;
 		Dictionary<System.Windows.Forms.DataGridViewColumn, string> _css = new Dictionary<DataGridViewColumn, string>();		
 		#endregion // private
 	}

@@ -26,14 +26,14 @@ namespace Galrivia.EasyTables
 
 		public void Start(String theFileName, IDictionary<int, DataGridViewColumn> theColumns)
 		{
-			_ret = new System.IO.StreamWriter(theFileName);
+			_writer = new System.IO.StreamWriter(theFileName);
 		}
 
 		public void Stop()
 		{
-			_ret.Flush();
-			_ret.Close();
-			_ret.Dispose();
+			_writer.Flush();
+			_writer.Close();
+			_writer.Dispose();
 		}
 
 		public void headerStart()
@@ -43,15 +43,15 @@ namespace Galrivia.EasyTables
 		public void headerStop()
 		{
 			// Two line breaks end the header line and leave one blank line before the data.
-			_ret.WriteLine();
-			_ret.WriteLine();
+			_writer.WriteLine();
+			_writer.WriteLine();
 		}
 
 		public void headerAddCell(DataGridViewColumn theColumn, string theValue)
 		{
 			// Header text is written raw, and every cell, including the last one, is followed by a
 			// tab.
-			_ret.Write(theValue + _delim);
+			_writer.Write(theValue + _delim);
 		}
 
 		public void dataStartRow()
@@ -60,14 +60,14 @@ namespace Galrivia.EasyTables
 
 		public void dataAddCell(DataGridViewColumn theColumn, string theValue)
 		{
-			_ret.Write(getTextString(theValue) + _delim);
+			_writer.Write(getTextString(theValue) + _delim);
 		}
 
 		public void dataStopRow()
 		{
-			_ret.WriteLine();
+			_writer.WriteLine();
 		}		
 
-		private StreamWriter _ret;
+		private StreamWriter _writer;
 	}
 }

@@ -17,12 +17,12 @@ namespace Galrivia.EasyTables.Util
 	/// </summary>
 	public class Logger
 	{
-		#region provate
+		#region private
 		// версия приложения
 		protected static String _applicationVersion = String.Empty;
 
 		protected static String _userName = String.Empty;
-		#endregion // provate
+		#endregion // private
 
 		/// <summary>
 		/// Constructor
@@ -82,9 +82,9 @@ namespace Galrivia.EasyTables.Util
 	/// </summary>
 	public class LoggerInFile : Logger
 	{
-		#region provate
+		#region private
 		private String _fileName = "";
-		#endregion // provate
+		#endregion // private
 
 		/// <summary>
 		/// запрещение создания объекта без параметров
