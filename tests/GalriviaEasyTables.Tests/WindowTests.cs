@@ -32,7 +32,8 @@ namespace Galrivia.EasyTables.Tests
         protected override void checkAccessToControls() { checks++; }
     }
 
-    // Under Xvfb. The registry lives under the temporary $HOME of the README's command.
+    // The windows are shown under Xvfb. The registry lives under the temporary $HOME of the
+    // README's command.
     public class WindowTests
     {
         internal static void pump()
