@@ -167,7 +167,9 @@ namespace Galrivia.EasyTables.Tests
             for (int i = 0; i < 50 && !File.Exists(marker); i++) Thread.Sleep(100);
             Assert.True(File.Exists(marker));
 
-            string editor = script("printf ' edited' >> \"$1\"");
+            // The editor stays open a moment, as a windowed one does; WaitForInputIdle throws for a
+            // process that has already exited.
+            string editor = script("sleep 0.5; printf ' edited' >> \"$1\"");
             Assert.Equal("Title edited", Util.Util.editInExternalEditor(editor, "Title", true));
             Assert.Equal("", Util.Util.editInExternalEditor(editor, "Title", false));
 
